@@ -29,6 +29,7 @@ namespace DormeLix
     using System.Diagnostics;
     using System.Windows.Resources;
     using HIDInterface;
+    using Array = System.Array;
 
     #endregion
 
@@ -899,9 +900,9 @@ namespace DormeLix
                     si.Subject = "info";
                     xlsbook.SummaryInformation = si;
                     //创建一个Sheet表
-                    NPOI.SS.UserModel.Sheet sheet = xlsbook.CreateSheet("info");
+                    NPOI.SS.UserModel.ISheet sheet = xlsbook.CreateSheet("info");
                     //创建表格第一行
-                    NPOI.SS.UserModel.Row rowHeader = sheet.CreateRow(0);
+                    NPOI.SS.UserModel.IRow rowHeader = sheet.CreateRow(0);
                     // Header cells use the current column headers, which are language-dependent.
                     // OpenFile_btn_Click skips this first row.
                     for (int i = 0; i < lv_display_DataGrid.Columns.Count; i++)
@@ -909,14 +910,14 @@ namespace DormeLix
                         sheet.AutoSizeColumn(i);
                         rowHeader.CreateCell(i).SetCellValue(lv_display_DataGrid.Columns[i].Header.ToString());
                     }
-                    CellStyle datastyle = xlsbook.CreateCellStyle();
+                    ICellStyle datastyle = xlsbook.CreateCellStyle();
                     for (int i = 0; i < lv_display_DataGrid.Items.Count; i++)
                     {
-                        NPOI.SS.UserModel.Row row = sheet.CreateRow(i + 1);
+                        NPOI.SS.UserModel.IRow row = sheet.CreateRow(i + 1);
                         AnimalID animalid = (AnimalID)lv_display_DataGrid.Items[i];
                         for (int j = 0; j < lv_display_DataGrid.Columns.Count; j++)
                         {
-                            NPOI.SS.UserModel.Cell cellData = row.CreateCell(j);
+                            NPOI.SS.UserModel.ICell cellData = row.CreateCell(j);
                             // The "@" text format keeps numbers such as card IDs as text, so they
                             // are not converted to numeric cells.
                             datastyle.DataFormat = NPOI.HSSF.UserModel.HSSFDataFormat.GetBuiltinFormat("@");////设置列为文本格式，设置成功
@@ -1019,7 +1020,7 @@ namespace DormeLix
                                     // Num, Type, Mark, Time, Card.
                                     switch (cell.CellType)
                                     {
-                                        case CellType.STRING:
+                                        case CellType.String:
                                             cellData = cell.StringCellValue;
                                             break;
                                         default:
