@@ -541,11 +541,9 @@ namespace DormeLix
             card_maxnumber = AnimalInquirynum();
             number_txtbox.Text = card_maxnumber.ToString();
             //重新计算要读取的动物卡数量
-            int start = Convert.ToInt32(start_number_txtbox.Text);
-            int end = Convert.ToInt32(end_number_txtbox.Text);
-            // Convert.ToInt32 throws on empty or non-numeric text, and nothing catches that
-            // exception here.
-            int num = end - start;
+            int start, end;
+            // Empty or non-numeric text gives a count of 0, which takes the error box below.
+            int num = int.TryParse(start_number_txtbox.Text, out start) & int.TryParse(end_number_txtbox.Text, out end) ? end - start : 0;
             //读取数量是否大于0
             if (num >= 1)
             {
@@ -925,19 +923,19 @@ namespace DormeLix
                             switch (j)
                             {
                                 case 0:
-                                    cellData.SetCellValue(animalid.Num.ToString());
+                                    cellData.SetCellValue(animalid.Num);
                                     break;
                                 case 1:
-                                    cellData.SetCellValue(animalid.Type.ToString());
+                                    cellData.SetCellValue(animalid.Type);
                                     break;
                                 case 2:
-                                    cellData.SetCellValue(animalid.Mark.ToString());
+                                    cellData.SetCellValue(animalid.Mark);
                                     break;
                                 case 3:
-                                    cellData.SetCellValue(animalid.Time.ToString());
+                                    cellData.SetCellValue(animalid.Time);
                                     break;
                                 case 4:
-                                    cellData.SetCellValue(animalid.Card.ToString());
+                                    cellData.SetCellValue(animalid.Card);
                                     break;
                                 default:
                                     cellData.SetCellValue("");
@@ -1692,12 +1690,12 @@ namespace DormeLix
             // fs is a shared field that the worker thread reads. A second upload started before
             // the first finishes replaces it.
             fs = new FileStream(animal_path_txtbox.Text, System.IO.FileMode.Open);
+            // file_type is read by the worker thread when it builds its first packet.
+            file_type = 0x02;
             Thread theThread = new Thread(down_source_file_threader);
             theThread.SetApartmentState(ApartmentState.STA);
             theThread.IsBackground = true;
             theThread.Start();
-            // file_type is read by the worker thread when it builds its first packet.
-            file_type = 0x02;
 
 
         }
@@ -1728,11 +1726,11 @@ namespace DormeLix
             commpared_path_txtbox.Text = filepath;
             fs = null;
             fs = new FileStream(commpared_path_txtbox.Text, System.IO.FileMode.Open);
+            file_type = 0x03;
             Thread theThread = new Thread(down_source_file_threader);
             theThread.SetApartmentState(ApartmentState.STA);
             theThread.IsBackground = true;
             theThread.Start();
-            file_type = 0x03;
 
 
 
@@ -1764,11 +1762,11 @@ namespace DormeLix
             image_path_txtbox.Text = filepath;
             fs = null;
             fs = new FileStream(image_path_txtbox.Text, System.IO.FileMode.Open);
+            file_type = 0x00;
             Thread theThread = new Thread(down_source_file_threader);
             theThread.SetApartmentState(ApartmentState.STA);
             theThread.IsBackground = true;
             theThread.Start();
-            file_type = 0x00;
         }
 
         /// <summary>
@@ -1797,11 +1795,11 @@ namespace DormeLix
             source_path_txtbox.Text = filepath;
             fs = null;
             fs = new FileStream(source_path_txtbox.Text, System.IO.FileMode.Open);
+            file_type = 0x01;
             Thread theThread = new Thread(down_source_file_threader);
             theThread.SetApartmentState(ApartmentState.STA);
             theThread.IsBackground = true;
             theThread.Start();
-            file_type = 0x01;
 
 
         }
@@ -1889,14 +1887,13 @@ namespace DormeLix
             int dat = (int)fs.Length % 58;
             if (dat > 0)
             {
-                // The remainder packet carries the index file_index + 1. For the 130-byte example
-                // that is 3, while the full packets were 0 and 1.
-                file_index += 1;
+                // The remainder packet carries the index file_index, the one after the last full
+                // packet, and its length counts the 3 leading bytes. A 130-byte file goes out as
+                // packets 0, 1 and 2, the last one with 14 bytes of data.
                 Com_Datax[1] = (byte)(((file_index) >> 8) & 0xFF);
                 Com_Datax[2] = (byte)(((file_index)) & 0xFF);
-                Array.Copy(fbuff, (file_index - 1) * 58, Com_Datax, 3, dat);
-                // The length passed here works out to dat. For 130 bytes that is 61 - 44 - 3 = 14.
-                USBSendBuff((byte)COMM.DOWNLOAD_FILE, Com_Datax.Length - (58 - dat) - 3, Com_Datax);
+                Array.Copy(fbuff, file_index * 58, Com_Datax, 3, dat);
+                USBSendBuff((byte)COMM.DOWNLOAD_FILE, dat + 3, Com_Datax);
                 readbuf = device.read();
                 if (readbuf[0] == 0x04 && readbuf[1] == 0x12 && readbuf[2] == 0x02
                                         && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
