@@ -1709,6 +1709,7 @@ namespace DormeLix
         {
             if (!device_connet_flag)
                 return;
+            reading_file(animal_path_txtbox, 0x02);
         }
 
         /// <summary>
@@ -1745,6 +1746,7 @@ namespace DormeLix
         {
             if (!device_connet_flag)
                 return;
+            reading_file(commpared_path_txtbox, 0x03);
         }
 
         /// <summary>
@@ -1778,6 +1780,7 @@ namespace DormeLix
         {
             if (!device_connet_flag)
                 return;
+            reading_file(image_path_txtbox, 0x00);
         }
 
         /// <summary>
@@ -1813,6 +1816,67 @@ namespace DormeLix
         {
             if (!device_connet_flag)
                 return;
+            reading_file(source_path_txtbox, 0x01);
+        }
+
+        /// <summary>
+        /// 读取资料：选择保存路径，显示在该行文本框，启动读取线程
+        /// </summary>
+        /// <param name="path_txtbox">该行路径文本框</param>
+        /// <param name="type">文件类型</param>
+        void reading_file(TextBox path_txtbox, byte type)
+        {
+            string filepath = openfile(save: true);
+            if (filepath == null)
+                return;
+            path_txtbox.Text = filepath;
+            file_type = type;
+            fs = new FileStream(filepath, System.IO.FileMode.Create);
+            Thread theThread = new Thread(reading_source_file_threader);
+            theThread.SetApartmentState(ApartmentState.STA);
+            theThread.IsBackground = true;
+            theThread.Start();
+        }
+
+        /// <summary>
+        /// 读取资料线程
+        /// </summary>
+        void reading_source_file_threader()
+        {
+            // The start reply carries the file length, big-endian in four bytes; the file then
+            // comes back in packets of 58 bytes, the last one shorter.
+            byte[] Com_Datax = new byte[3];
+            Com_Datax[0] = file_type;
+            USBSendBuff((byte)COMM.READING_FILE_START, 1, Com_Datax);
+            byte[] readbuf = device.read();
+            int file_len = 0;
+            if (readbuf[0] == 0x04 && readbuf[1] == 0x14 && readbuf[2] == 0x04)
+                file_len = (readbuf[3] << 24) | (readbuf[4] << 16) | (readbuf[5] << 8) | readbuf[6];
+            int file_index = (file_len + 57) / 58;
+            this.Dispatcher.Invoke(new System.Action(() => { down_Progress_bar.Maximum = file_index; }));
+            for (int i = 0; i < file_index; i++)
+            {
+                Dispatcher.Invoke(new System.Action(() => { down_Progress_bar.Value = i; }));
+                Com_Datax[1] = (byte)((i >> 8) & 0xFF);
+                Com_Datax[2] = (byte)((i >> 0) & 0xFF);
+                USBSendBuff((byte)COMM.READING_FILE, Com_Datax.Length, Com_Datax);
+                readbuf = device.read();
+                // The length byte says how many of the packet's bytes follow.
+                if (readbuf[0] == 0x04 && readbuf[1] == 0x15)
+                    fs.Write(readbuf, 3, readbuf[2]);
+            }
+
+            fs.Close();
+
+            Com_Datax[0] = 0x4f;
+            Com_Datax[1] = 0x4b;
+            USBSendBuff((byte)COMM.READING_FILE_END, 2, Com_Datax);
+            readbuf = device.read();
+            if (readbuf[0] == 0x04 && readbuf[1] == 0x16 && readbuf[2] == 0x02
+                                    && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
+            {
+                MessageBox.Show("传输成功！！");
+            }
         }
 
         /// <summary>
@@ -1921,14 +1985,15 @@ namespace DormeLix
         /// <summary>
         /// 选择要文件路径
         /// </summary>
+        /// <param name="save">选择保存路径（读取资料用）</param>
         /// <returns></returns>
-        string openfile()
+        string openfile(bool save = false)
         {
             // Returns null on cancel, on an empty name, or on any dialog error. Callers stop when
             // they get null.
             try
             {
-                OpenFileDialog dlg = new OpenFileDialog();
+                FileDialog dlg = save ? (FileDialog)new SaveFileDialog() : new OpenFileDialog();
                 dlg.DefaultExt = ".bin";
                 dlg.Filter = "bin|*.bin|txt|*.txt|*.*|*.*";
                 dlg.RestoreDirectory = true;
