@@ -1687,8 +1687,8 @@ namespace DormeLix
                 return;
             animal_path_txtbox.Text = filepath;
             fs = null;
-            // fs is a shared field that the worker thread reads. A second upload started before
-            // the first finishes replaces it.
+            // fs and file_type hand the file to the worker thread, which keeps its own copies, so
+            // a second upload started before the first finishes does not replace them.
             fs = new FileStream(animal_path_txtbox.Text, System.IO.FileMode.Open);
             // file_type is read by the worker thread when it builds its first packet.
             file_type = 0x02;
@@ -1843,6 +1843,8 @@ namespace DormeLix
         /// </summary>
         void reading_source_file_threader()
         {
+            FileStream fs = this.fs;
+            byte file_type = this.file_type;
             // The start reply carries the file length, big-endian in four bytes; the file then
             // comes back in packets of 58 bytes, the last one shorter.
             byte[] Com_Datax = new byte[3];
@@ -1884,6 +1886,8 @@ namespace DormeLix
         /// </summary>
         void down_source_file_threader()
         {
+            FileStream fs = this.fs;
+            byte file_type = this.file_type;
 
             byte[] Com_Data = new byte[61];
             byte[] Com_Datas = new byte[25];
@@ -1895,9 +1899,9 @@ namespace DormeLix
             Com_Datas[3] = (byte)((fs.Length >> 8) & 0xFF);
             Com_Datas[4] = (byte)(fs.Length & 0xFF);
             string[] txtname = fs.Name.Split('\\');
-            // Only the part after the last backslash is sent. A name longer than 20 characters
-            // does not fit the 25-byte header, and Array.Copy throws.
-            Array.Copy(System.Text.Encoding.ASCII.GetBytes(txtname[txtname.Length - 1]), 0, Com_Datas, 5, txtname[txtname.Length - 1].Length);   //获取字符串的ASCII码中间可以用拼音
+            // Only the part after the last backslash is sent, cut to the 20 bytes left in the
+            // 25-byte header.
+            Array.Copy(System.Text.Encoding.ASCII.GetBytes(txtname[txtname.Length - 1]), 0, Com_Datas, 5, Math.Min(txtname[txtname.Length - 1].Length, Com_Datas.Length - 5));   //获取字符串的ASCII码中间可以用拼音
 
             ////写入下载文件头，开始下载
             USBSendBuff((byte)COMM.DOWNLOAD_FILE_START, Com_Datas.Length, Com_Datas);
