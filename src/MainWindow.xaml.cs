@@ -124,6 +124,11 @@ namespace DormeLix
 
         int DownloadComplaredLen;
 
+        /// <summary>
+        /// 下载比对信息列表（界面线程取得）
+        /// </summary>
+        AnimalID[] DownloadComplaredList;
+
         FileStream fs;
 
         /// <summary>
@@ -712,9 +717,10 @@ namespace DormeLix
             if (!device_connet_flag)
                 return;
 
-            // The row count is taken once here. Rows added or cleared while the thread runs are
-            // not seen by the loop.
+            // The rows are taken once here, on the UI thread. Rows added or cleared while the
+            // thread runs are not seen by the loop.
             DownloadComplaredLen = lv_display_DataGrid.Items.Count;
+            DownloadComplaredList = lv_display_DataGrid.Items.Cast<AnimalID>().ToArray();
             if (DownloadComplaredLen == 0)
             {
                 MessageBox.Show(this.TryFindResource("Message_addlist").ToString());
@@ -740,17 +746,18 @@ namespace DormeLix
             for (int i = 0; i < DownloadComplaredLen; i++)
             {
                 AnimalID animalidcard = new AnimalID();
-                // Items are read directly from the grid by position, so the grid order decides the
-                // record index sent.
-                animalidcard = (AnimalID)lv_display_DataGrid.Items[i];
+                // Items are taken by position, so the grid order decides the record index sent.
+                // The buffer is cleared, so a field left empty sends zeros.
+                animalidcard = DownloadComplaredList[i];
+                Array.Clear(sendbuff, 0, sendbuff.Length);
                 sendbuff[0] = (byte)((i >> 8) & 0xff);
                 sendbuff[1] = (byte)(i & 0xff);
                 // The payload is 40 bytes: 0-1 index big-endian, 2 type code, 3 mark code, 4
                 // encryption, 5-20 card, 21-39 time. That is the reverse of the layout read in
                 // reading_threader.
-                if (animalidcard.Type.Equals("FDX-B")) sendbuff[2] = 1;
-                else if (animalidcard.Type.Equals("HDX")) sendbuff[2] = 3;
-                else if (animalidcard.Type.Equals("EMID")) sendbuff[2] = 2;
+                if (animalidcard.Type == "FDX-B") sendbuff[2] = 1;
+                else if (animalidcard.Type == "HDX") sendbuff[2] = 3;
+                else if (animalidcard.Type == "EMID") sendbuff[2] = 2;
                 if (animalidcard.Mark == "No Mark") sendbuff[3] = 0;
                 else if (animalidcard.Mark == "Mark 1") sendbuff[3] = 1;
                 else if (animalidcard.Mark == "Mark 2") sendbuff[3] = 2;
@@ -764,13 +771,11 @@ namespace DormeLix
                 // Encryption must hold a number from 0 to 255. Convert.ToInt32 throws on other
                 // text, and the cast drops higher bits.
                 sendbuff[4] = (byte)Convert.ToInt32(animalidcard.Encryption);
-                byte[] iccid_data = new byte[animalidcard.Card.Length];
-                iccid_data = System.Text.Encoding.ASCII.GetBytes(animalidcard.Card);//获取字符串的ASCII码中间可以用拼音        
+                byte[] iccid_data = System.Text.Encoding.ASCII.GetBytes(animalidcard.Card ?? "");//获取字符串的ASCII码中间可以用拼音        
                 // Card text longer than 16 characters would spill into the time field at byte 21.
                 // Time text longer than 19 characters would overrun the 40-byte buffer and throw.
                 Array.Copy(iccid_data, 0, sendbuff, 5, iccid_data.Length);
-                iccid_data = new byte[animalidcard.Time.Length];
-                iccid_data = System.Text.Encoding.ASCII.GetBytes(animalidcard.Time);//获取字符串的ASCII码中间可以用拼音        
+                iccid_data = System.Text.Encoding.ASCII.GetBytes(animalidcard.Time ?? "");//获取字符串的ASCII码中间可以用拼音        
                 Array.Copy(iccid_data, 0, sendbuff, 21, iccid_data.Length);
 
                 //写入下载比对信息
