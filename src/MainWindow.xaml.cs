@@ -520,11 +520,12 @@ namespace DormeLix
                     animalidcard.Num = i.ToString();
 
                     // Grid and progress bar updates must run on the UI thread, so they are queued
-                    // through the Dispatcher from this worker thread.
+                    // through the Dispatcher from this worker thread, with this record's index.
+                    int index = i;
                     this.Dispatcher.BeginInvoke(DispatcherPriority.Background,
                          new System.Action(() =>
                          {
-                             rading_status_bar.Value = i;
+                             rading_status_bar.Value = index;
                              lv_display_DataGrid.Items.Add(animalidcard);
                          }));
                 }
@@ -694,10 +695,11 @@ namespace DormeLix
                     animalidcard.Time = System.Text.Encoding.Default.GetString(ctime);
                     animalidcard.Num = i.ToString();
 
+                    int index = i;
                     this.Dispatcher.BeginInvoke(DispatcherPriority.Background,
                          new System.Action(() =>
                          {
-                             rading_status_bar.Value = i;
+                             rading_status_bar.Value = index;
                              lv_display_DataGrid.Items.Add(animalidcard);
                          }));
                 }
@@ -784,12 +786,12 @@ namespace DormeLix
                 if (readbuf[0] == 0x04 && readbuf[1] == 0x1D && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B) //检查接收正确性
                 {
-
+                    int index = i;
                     this.Dispatcher.BeginInvoke(DispatcherPriority.Background,
                         new System.Action(() =>
                         {
 
-                            rading_status_bar.Value = i;
+                            rading_status_bar.Value = index;
                         }));
                 }
             }  //for结束
