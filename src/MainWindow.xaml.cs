@@ -271,9 +271,9 @@ namespace DormeLix
                 // a payload can hold at most 61 bytes.
                 USB_Write_Buffer[0] = 0x03;
                 USB_Write_Buffer[1] = comm;
-                // Convert.ToByte throws if len is over 255. Array.Copy throws if len is over 61.
-                // Either exception is swallowed by the catch below, and then nothing is written to
-                // the device.
+                // A longer payload is cut to the 61 bytes that fit, so the command still goes out
+                // and its reply comes back.
+                len = Math.Min(len, USB_Write_Buffer.Length - 3);
                 USB_Write_Buffer[2] = Convert.ToByte(len);
                 Array.Copy(data, 0, USB_Write_Buffer, 3, len);
                 device.write(USB_Write_Buffer);
