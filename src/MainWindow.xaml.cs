@@ -102,6 +102,11 @@ namespace DormeLix
         HIDDevice device;
 
         /// <summary>
+        /// 设备收发锁
+        /// </summary>
+        readonly object device_lock = new object();
+
+        /// <summary>
         /// 卡储存最大数量
         /// </summary>
         int card_maxnumber;
@@ -238,7 +243,7 @@ namespace DormeLix
                     // the acknowledgement is accepted.
                     byte[] sendbuff = new byte[] { 0x54, 0x65, 0x73, 0x54 };
                     USBSendBuff(0, sendbuff.Length, sendbuff);
-                    byte[] readbuf = device.read();
+                    byte[] readbuf = USBReadBuff();
 
                     // Reply layout used throughout: byte 0 is 0x04, byte 1 echoes the command,
                     // byte 2 is the reply length, and data starts at byte 3. A plain
@@ -263,6 +268,9 @@ namespace DormeLix
         /// <param name="data">数据指针</param>
         void USBSendBuff(byte comm, int len, Byte[] data)
         {
+            // The lock is held until USBReadBuff has taken the reply, so another thread's command
+            // cannot come between a command and its reply.
+            Monitor.Enter(device_lock);
             try
             {
                 Byte[] USB_Write_Buffer = new byte[64];
@@ -283,6 +291,22 @@ namespace DormeLix
             {
             }
 
+        }
+
+        /// <summary>
+        /// usb HID 读取回复，并放开 USBSendBuff 取得的锁
+        /// </summary>
+        /// <returns>回复数据包</returns>
+        byte[] USBReadBuff()
+        {
+            try
+            {
+                return device.read();
+            }
+            finally
+            {
+                Monitor.Exit(device_lock);
+            }
         }
 
         /// <summary>
@@ -351,7 +375,7 @@ namespace DormeLix
             Byte[] sendbufXX = new byte[sendbuf.Length];
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READER_SETTING_INFO, sendbuf.Length, sendbufXX);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             // A settings reply is 11 bytes long, matching the 11-byte buffer that
             // setting_btn_Click sends.
             if (readbuf[0] == 0x04 && readbuf[1] == 0x09 && readbuf[2] == 0x0B)                           //检查接收正确性
@@ -485,7 +509,7 @@ namespace DormeLix
                 sendbuff[0] = (byte)((i >> 8) & 0xff);
                 sendbuff[1] = (byte)(i & 0xff);
                 USBSendBuff((byte)COMM.READER_ALL_ANIMAL_DATA, sendbuff.Length, sendbuff);
-                var readbuf = device.read();
+                var readbuf = USBReadBuff();
                 // A record reply is 0x26 = 38 bytes long: 1 type + 1 mark + 1 encryption + 16 card
                 // bytes + 19 time bytes.
                 if (readbuf[0] == 0x04 && readbuf[1] == 0x02 && readbuf[2] == 0x26)
@@ -601,7 +625,7 @@ namespace DormeLix
                 Byte[] sendbufXX = new byte[sendbuf.Length];                                          //GBK编码中汉字占2个字节，数字和字母占1个字节，而UTF-8编码中一个汉字占3个字节
                 sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
                 USBSendBuff((byte)COMM.DELETE_DATA, sendbuf.Length, sendbufXX);
-                byte[] readbuf = device.read();
+                byte[] readbuf = USBReadBuff();
                 if (readbuf[0] == 0x04 && readbuf[1] == 0x04 && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
                 {
@@ -666,7 +690,7 @@ namespace DormeLix
                 sendbuff[0] = (byte)((i >> 8) & 0xff);
                 sendbuff[1] = (byte)(i & 0xff);
                 USBSendBuff((byte)COMM.READER_COMPARED, sendbuff.Length, sendbuff);
-                var readbuf = device.read();
+                var readbuf = USBReadBuff();
                 // Compared records use the same 38-byte layout as stored records, but reply
                 // command 0x06.
                 if (readbuf[0] == 0x04 && readbuf[1] == 0x06 && readbuf[2] == 0x26)
@@ -782,7 +806,7 @@ namespace DormeLix
 
                 //写入下载比对信息
                 USBSendBuff((byte)COMM.DOWNLOAD_COMPARED, sendbuff.Length, sendbuff);
-                var readbuf = device.read();
+                var readbuf = USBReadBuff();
                 if (readbuf[0] == 0x04 && readbuf[1] == 0x1D && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B) //检查接收正确性
                 {
@@ -818,7 +842,7 @@ namespace DormeLix
                 Byte[] sendbufXX = new byte[sendbuf.Length];                                          //GBK编码中汉字占2个字节，数字和字母占1个字节，而UTF-8编码中一个汉字占3个字节
                 sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
                 USBSendBuff((byte)COMM.DELETE_COMPARED, sendbuf.Length, sendbufXX);
-                byte[] readbuf = device.read();
+                byte[] readbuf = USBReadBuff();
                 if (readbuf[0] == 0x04 && readbuf[1] == 0x07 && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
                 {
@@ -1147,7 +1171,7 @@ namespace DormeLix
             buff[10] = (byte)bluetooth_mode;
 
             USBSendBuff((byte)COMM.SET_SETTING_INFO, buff.Length, buff);
-            var readbuf = device.read();
+            var readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == 0x0A && readbuf[2] == 0x02
                 && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
@@ -1171,7 +1195,7 @@ namespace DormeLix
             Byte[] sendbufXX = new byte[sendbuf.Length];
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READER_SETTING_INFO, sendbuf.Length, sendbufXX);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == 0x09 && readbuf[2] == 0x0B)                           //检查接收正确性
             {
 
@@ -1205,7 +1229,7 @@ namespace DormeLix
             Byte[] sendbufXX = new byte[sendbuf.Length];
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.SET_FACTORY, sendbuf.Length, sendbufXX);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == 0x19 && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
@@ -1235,7 +1259,7 @@ namespace DormeLix
             tempB[2] = Convert.ToByte((v2 >> 8) & 0xFF);
             tempB[3] = Convert.ToByte((v2 & 0xFF));
             USBSendBuff((byte)COMM.SET_TIMER, 4, tempB);
-            var readbuf = device.read();
+            var readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == 0x05 && readbuf[2] == 0x02
                 && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
@@ -1257,7 +1281,7 @@ namespace DormeLix
             Byte[] sendbufXX = new byte[sendbuf.Length];
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READING_BLUETOORHMAC, sendbuf.Length, sendbufXX);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             // The MAC comes back as 12 ASCII characters.
             if (readbuf[0] == 0x04 && readbuf[1] == 0x1C && readbuf[2] == 0x0C)                     //检查接收正确性
             {
@@ -1281,7 +1305,7 @@ namespace DormeLix
             Byte[] sendbufXX = new byte[sendbuf.Length];
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READING_BLUETOOTHNAME, sendbuf.Length, sendbufXX);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == 0x1A)                                         //检查接收正确性
             {
                 // The name length is taken from reply byte 2. It must be at most 61 to stay within
@@ -1309,7 +1333,7 @@ namespace DormeLix
             Byte[] sendbufXX = new byte[sendbuf.Length];
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.SETTING_BLUETOOTHNAME, sendbuf.Length, sendbufXX);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == 0x1B && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
@@ -1330,7 +1354,7 @@ namespace DormeLix
             Byte[] sendbufXX = new byte[sendbuf.Length];
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READING_SN, sendbuf.Length, sendbufXX);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             // At least 19 bytes are required, because exactly 19 are copied.
             if (readbuf[0] == 0x04 && readbuf[1] == 0x18 && readbuf[2] > 18)                       //检查接收正确性
             {
@@ -1353,7 +1377,7 @@ namespace DormeLix
                 return;
             Byte[] buff = System.Text.Encoding.ASCII.GetBytes(sn_txtbox.Text);
             USBSendBuff((byte)COMM.SETTING_SN, buff.Length, buff);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == 0x17 && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
@@ -1379,7 +1403,7 @@ namespace DormeLix
             Byte[] sendbufXX = new byte[sendbuf.Length];
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READER_ENCRYPTION, sendbuf.Length, sendbufXX);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             // The encoding mode reply carries one byte: 0 = Off, 1 = 411, 2 = 500, 3 = 600. If the
             // reply does not match, the last known mode is shown.
             if (readbuf[0] == 0x04 && readbuf[1] == 0x0D && readbuf[2] == 0x01)                       //检查接收正确性
@@ -1396,7 +1420,7 @@ namespace DormeLix
             sendbufXX = new byte[sendbuf.Length];
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READER_PASSWORD, sendbuf.Length, sendbufXX);
-            readbuf = device.read();
+            readbuf = USBReadBuff();
             // A password reply must be exactly 15 bytes long. Each byte becomes one or more digits
             // in the text box.
             if (readbuf[0] == 0x04 && readbuf[1] == 0x0F && readbuf[2] == 0x0F)                       //检查接收正确性
@@ -1430,7 +1454,7 @@ namespace DormeLix
 
 
             USBSendBuff((byte)COMM.SET_ENCRYPTION, sendbufXX.Length, sendbufXX);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == 0x0E && readbuf[2] == 0x02
                    && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
@@ -1442,7 +1466,7 @@ namespace DormeLix
             sendbufXX = new byte[password_txtbox.Text.Length];
             sendbufXX = StringToByte(password_txtbox.Text, (password_txtbox.Text).Length);
             USBSendBuff((byte)COMM.SET_PASSWORD, sendbufXX.Length, sendbufXX);
-            readbuf = device.read();
+            readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == 0x10 && readbuf[2] == 0x02
                    && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
@@ -1472,7 +1496,7 @@ namespace DormeLix
             Byte[] sendbufXX = new byte[sendbuf.Length];
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READBASE, sendbuf.Length, sendbufXX);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             // Despite its name, this handler reads. Reply order is FDX-B, EMID, HDX, where 0 means
             // DEC and 1 means HEX. The length byte is not checked.
             if ((readbuf[0] == 0x04) && (readbuf[1] == 0x26))                       //检查接收正确性
@@ -1499,7 +1523,7 @@ namespace DormeLix
             if (emid_dec_radio.IsChecked == true) buff[1] = 0; else buff[1] = 1;
             if (hdx_dec_radio.IsChecked == true) buff[2] = 0; else buff[2] = 1;
             USBSendBuff((byte)COMM.WRITEBASE, buff.Length, buff);
-            var readbuf = device.read();
+            var readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == 0x27 && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
@@ -1520,7 +1544,7 @@ namespace DormeLix
                 return;
             Byte[] buff = System.Text.Encoding.ASCII.GetBytes(Brand_txtbox.Text);
             USBSendBuff((byte)COMM.WRITE_BRAND, buff.Length, buff);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == 0x1E && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
@@ -1541,7 +1565,7 @@ namespace DormeLix
             Byte[] sendbufXX = new byte[sendbuf.Length];
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READ_BRAND, sendbuf.Length, sendbufXX);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             if ((readbuf[0] == 0x04) && (readbuf[1] == 0x1F))                       //检查接收正确性
             {
                 // The data length is taken from reply byte 2, the same as for the model, about and
@@ -1565,7 +1589,7 @@ namespace DormeLix
 
             Byte[] buff = System.Text.Encoding.ASCII.GetBytes(Model_txtbox.Text);
             USBSendBuff((byte)COMM.WRITE_MODEL, buff.Length, buff);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == 0x20 && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
@@ -1586,7 +1610,7 @@ namespace DormeLix
             Byte[] sendbufXX = new byte[sendbuf.Length];
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READ_MODEL, sendbuf.Length, sendbufXX);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             if ((readbuf[0] == 0x04) && (readbuf[1] == 0x21))  //检查接收正确性
             {
                 byte[] buff = new byte[readbuf[2]];
@@ -1608,7 +1632,7 @@ namespace DormeLix
 
             Byte[] buff = System.Text.Encoding.ASCII.GetBytes(About_txtbox.Text);
             USBSendBuff((byte)COMM.WRITE_ABOUT, buff.Length, buff);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == 0x22 && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
@@ -1629,7 +1653,7 @@ namespace DormeLix
             Byte[] sendbufXX = new byte[sendbuf.Length];
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READ_ABOUT, sendbuf.Length, sendbufXX);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             if ((readbuf[0] == 0x04) && (readbuf[1] == 0x23))                       //检查接收正确性
             {
                 byte[] buff = new byte[readbuf[2]];
@@ -1650,7 +1674,7 @@ namespace DormeLix
                 return;
             Byte[] buff = System.Text.Encoding.ASCII.GetBytes(DataTimer_txtbox.Text);
             USBSendBuff((byte)COMM.WRITE_DATATIME, buff.Length, buff);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == 0x24 && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
@@ -1671,7 +1695,7 @@ namespace DormeLix
             Byte[] sendbufXX = new byte[sendbuf.Length];
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READ_DATATIME, sendbuf.Length, sendbufXX);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             if ((readbuf[0] == 0x04) && (readbuf[1] == 0x25))                       //检查接收正确性
             {
                 byte[] buff = new byte[readbuf[2]];
@@ -1857,7 +1881,7 @@ namespace DormeLix
             byte[] Com_Datax = new byte[3];
             Com_Datax[0] = file_type;
             USBSendBuff((byte)COMM.READING_FILE_START, 1, Com_Datax);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             int file_len = 0;
             if (readbuf[0] == 0x04 && readbuf[1] == 0x14 && readbuf[2] == 0x04)
                 file_len = (readbuf[3] << 24) | (readbuf[4] << 16) | (readbuf[5] << 8) | readbuf[6];
@@ -1869,7 +1893,7 @@ namespace DormeLix
                 Com_Datax[1] = (byte)((i >> 8) & 0xFF);
                 Com_Datax[2] = (byte)((i >> 0) & 0xFF);
                 USBSendBuff((byte)COMM.READING_FILE, Com_Datax.Length, Com_Datax);
-                readbuf = device.read();
+                readbuf = USBReadBuff();
                 // The length byte says how many of the packet's bytes follow.
                 if (readbuf[0] == 0x04 && readbuf[1] == 0x15)
                     fs.Write(readbuf, 3, readbuf[2]);
@@ -1880,7 +1904,7 @@ namespace DormeLix
             Com_Datax[0] = 0x4f;
             Com_Datax[1] = 0x4b;
             USBSendBuff((byte)COMM.READING_FILE_END, 2, Com_Datax);
-            readbuf = device.read();
+            readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == 0x16 && readbuf[2] == 0x02
                                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
@@ -1912,7 +1936,7 @@ namespace DormeLix
 
             ////写入下载文件头，开始下载
             USBSendBuff((byte)COMM.DOWNLOAD_FILE_START, Com_Datas.Length, Com_Datas);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == 0x11 && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B) //检查接收正确性
             {
@@ -1946,7 +1970,7 @@ namespace DormeLix
                 USBSendBuff((byte)COMM.DOWNLOAD_FILE, Com_Datax.Length, Com_Datax);
 
 
-                readbuf = device.read();
+                readbuf = USBReadBuff();
                 if (readbuf[0] == 0x04 && readbuf[1] == 0x12 && readbuf[2] == 0x02
                                         && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
                 {
@@ -1969,7 +1993,7 @@ namespace DormeLix
                 Com_Datax[2] = (byte)(((file_index)) & 0xFF);
                 Array.Copy(fbuff, file_index * 58, Com_Datax, 3, dat);
                 USBSendBuff((byte)COMM.DOWNLOAD_FILE, dat + 3, Com_Datax);
-                readbuf = device.read();
+                readbuf = USBReadBuff();
                 if (readbuf[0] == 0x04 && readbuf[1] == 0x12 && readbuf[2] == 0x02
                                         && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
                 {
@@ -1985,7 +2009,7 @@ namespace DormeLix
             Com_Datax[0] = 0x4f;
             Com_Datax[1] = 0x4b;
             USBSendBuff((byte)COMM.DOWNLOAD_FILE_END, 2, Com_Datax);
-            readbuf = device.read();
+            readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == 0x13 && readbuf[2] == 0x02
                                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
@@ -2083,7 +2107,7 @@ namespace DormeLix
             Byte[] sendbufXX = new byte[sendbuf.Length];
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.INQUIRE, sendbuf.Length, sendbufXX);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == 0x03 && readbuf[2] == 0x02)                           //检查接收正确性
             {
                 // The count comes back big-endian in two bytes. For example, 0x01, 0x2C gives 300.
@@ -2106,7 +2130,7 @@ namespace DormeLix
             Byte[] sendbufXX = new byte[sendbuf.Length];
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.INQUIRE_COMPARED, sendbuf.Length, sendbufXX);
-            byte[] readbuf = device.read();
+            byte[] readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == 0x08 && readbuf[2] == 0x02)                           //检查接收正确性
             {
                 // Same two-byte big-endian count as AnimalInquirynum. An unexpected reply gives 0.
