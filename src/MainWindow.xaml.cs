@@ -988,8 +988,8 @@ namespace DormeLix
                         {
                             // FileMode.Create overwrites any existing file with the same name.
                             file = new FileStream(dlg.FileName, FileMode.Create);
-                            xlsbook.Write(file);
-                            file.Close();
+                            using (file)
+                                xlsbook.Write(file);
                             MessageBox.Show(this.TryFindResource("Message_savepath") as String + dlg.FileName, this.TryFindResource("Message_Tips") as String, MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
                             System.Diagnostics.Process.Start(dlg.FileName);
                         }
@@ -1000,8 +1000,9 @@ namespace DormeLix
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception er)
             {
+                MessageBox.Show(er.Message);
             }
 
         }
