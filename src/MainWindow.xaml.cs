@@ -242,13 +242,13 @@ namespace DormeLix
                     // The probe goes out as command 0 (COMM.TEST). Only a reader that answers with
                     // the acknowledgement is accepted.
                     byte[] sendbuff = new byte[] { 0x54, 0x65, 0x73, 0x54 };
-                    USBSendBuff(0, sendbuff.Length, sendbuff);
+                    USBSendBuff((byte)COMM.TEST, sendbuff.Length, sendbuff);
                     byte[] readbuf = USBReadBuff();
 
                     // Reply layout used throughout: byte 0 is 0x04, byte 1 echoes the command,
                     // byte 2 is the reply length, and data starts at byte 3. A plain
                     // acknowledgement has length 2 with data 0x4F 0x4B.
-                    if (readbuf[0] == 0x04 && readbuf[1] == 0x00 && readbuf[2] == 0x02
+                    if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.TEST && readbuf[2] == 0x02
                           && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
                     {
                         device_connet_flag = true;
@@ -378,7 +378,7 @@ namespace DormeLix
             byte[] readbuf = USBReadBuff();
             // A settings reply is 11 bytes long, matching the 11-byte buffer that
             // setting_btn_Click sends.
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x09 && readbuf[2] == 0x0B)                           //检查接收正确性
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.READER_SETTING_INFO && readbuf[2] == 0x0B)                           //检查接收正确性
             {
 
 
@@ -512,7 +512,7 @@ namespace DormeLix
                 var readbuf = USBReadBuff();
                 // A record reply is 0x26 = 38 bytes long: 1 type + 1 mark + 1 encryption + 16 card
                 // bytes + 19 time bytes.
-                if (readbuf[0] == 0x04 && readbuf[1] == 0x02 && readbuf[2] == 0x26)
+                if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.READER_ALL_ANIMAL_DATA && readbuf[2] == 0x26)
                 {
                     AnimalID animalidcard = new AnimalID();
                     // Type codes: 1 = FDX-B, 2 = EMID, 3 = HDX. Any other code leaves Type unset.
@@ -626,7 +626,7 @@ namespace DormeLix
                 sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
                 USBSendBuff((byte)COMM.DELETE_DATA, sendbuf.Length, sendbufXX);
                 byte[] readbuf = USBReadBuff();
-                if (readbuf[0] == 0x04 && readbuf[1] == 0x04 && readbuf[2] == 0x02
+                if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.DELETE_DATA && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
                 {
                     number_txtbox.Text = "0";
@@ -693,7 +693,7 @@ namespace DormeLix
                 var readbuf = USBReadBuff();
                 // Compared records use the same 38-byte layout as stored records, but reply
                 // command 0x06.
-                if (readbuf[0] == 0x04 && readbuf[1] == 0x06 && readbuf[2] == 0x26)
+                if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.READER_COMPARED && readbuf[2] == 0x26)
                 {
                     AnimalID animalidcard = new AnimalID();
                     if (readbuf[3] == 1) animalidcard.Type = "FDX-B";
@@ -807,7 +807,7 @@ namespace DormeLix
                 //写入下载比对信息
                 USBSendBuff((byte)COMM.DOWNLOAD_COMPARED, sendbuff.Length, sendbuff);
                 var readbuf = USBReadBuff();
-                if (readbuf[0] == 0x04 && readbuf[1] == 0x1D && readbuf[2] == 0x02
+                if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.DOWNLOAD_COMPARED && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B) //检查接收正确性
                 {
                     int index = i;
@@ -843,7 +843,7 @@ namespace DormeLix
                 sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
                 USBSendBuff((byte)COMM.DELETE_COMPARED, sendbuf.Length, sendbufXX);
                 byte[] readbuf = USBReadBuff();
-                if (readbuf[0] == 0x04 && readbuf[1] == 0x07 && readbuf[2] == 0x02
+                if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.DELETE_COMPARED && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
                 {
                     number_compared_txtbox.Text = "0";
@@ -1173,7 +1173,7 @@ namespace DormeLix
 
             USBSendBuff((byte)COMM.SET_SETTING_INFO, buff.Length, buff);
             var readbuf = USBReadBuff();
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x0A && readbuf[2] == 0x02
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.SET_SETTING_INFO && readbuf[2] == 0x02
                 && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
                 MessageBox.Show(this.TryFindResource("Message_SetOK").ToString());
@@ -1197,7 +1197,7 @@ namespace DormeLix
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READER_SETTING_INFO, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x09 && readbuf[2] == 0x0B)                           //检查接收正确性
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.READER_SETTING_INFO && readbuf[2] == 0x0B)                           //检查接收正确性
             {
 
 
@@ -1231,7 +1231,7 @@ namespace DormeLix
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.SET_FACTORY, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x19 && readbuf[2] == 0x02
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.SET_FACTORY && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
                 MessageBox.Show(this.TryFindResource("Message_Reset").ToString());
@@ -1261,7 +1261,7 @@ namespace DormeLix
             tempB[3] = Convert.ToByte((v2 & 0xFF));
             USBSendBuff((byte)COMM.SET_TIMER, 4, tempB);
             var readbuf = USBReadBuff();
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x05 && readbuf[2] == 0x02
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.SET_TIMER && readbuf[2] == 0x02
                 && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
                 MessageBox.Show(this.TryFindResource("Message_SetOK").ToString());
@@ -1284,7 +1284,7 @@ namespace DormeLix
             USBSendBuff((byte)COMM.READING_BLUETOORHMAC, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
             // The MAC comes back as 12 ASCII characters.
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x1C && readbuf[2] == 0x0C)                     //检查接收正确性
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.READING_BLUETOORHMAC && readbuf[2] == 0x0C)                     //检查接收正确性
             {
                 byte[] blueaddress = new byte[12];
                 Array.Copy(readbuf, 3, blueaddress, 0, 12);
@@ -1307,7 +1307,7 @@ namespace DormeLix
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READING_BLUETOOTHNAME, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x1A)                                         //检查接收正确性
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.READING_BLUETOOTHNAME)                                         //检查接收正确性
             {
                 // The name length is taken from reply byte 2. It must be at most 61 to stay within
                 // the 64-byte report.
@@ -1335,7 +1335,7 @@ namespace DormeLix
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.SETTING_BLUETOOTHNAME, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x1B && readbuf[2] == 0x02
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.SETTING_BLUETOOTHNAME && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
                 MessageBox.Show(this.TryFindResource("Message_SetOK").ToString());
@@ -1357,7 +1357,7 @@ namespace DormeLix
             USBSendBuff((byte)COMM.READING_SN, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
             // At least 19 bytes are required, because exactly 19 are copied.
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x18 && readbuf[2] > 18)                       //检查接收正确性
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.READING_SN && readbuf[2] > 18)                       //检查接收正确性
             {
                 byte[] sn = new byte[19];
                 Array.Copy(readbuf, 3, sn, 0, 19);
@@ -1379,7 +1379,7 @@ namespace DormeLix
             Byte[] buff = System.Text.Encoding.ASCII.GetBytes(sn_txtbox.Text);
             USBSendBuff((byte)COMM.SETTING_SN, buff.Length, buff);
             byte[] readbuf = USBReadBuff();
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x17 && readbuf[2] == 0x02
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.SETTING_SN && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
                 MessageBox.Show(this.TryFindResource("Message_SetOK").ToString());
@@ -1407,7 +1407,7 @@ namespace DormeLix
             byte[] readbuf = USBReadBuff();
             // The encoding mode reply carries one byte: 0 = Off, 1 = 411, 2 = 500, 3 = 600. If the
             // reply does not match, the last known mode is shown.
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x0D && readbuf[2] == 0x01)                       //检查接收正确性
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.READER_ENCRYPTION && readbuf[2] == 0x01)                       //检查接收正确性
             {
                 encryption_moder = readbuf[3];
             }
@@ -1424,7 +1424,7 @@ namespace DormeLix
             readbuf = USBReadBuff();
             // A password reply must be exactly 15 bytes long. Each byte becomes one or more digits
             // in the text box.
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x0F && readbuf[2] == 0x0F)                       //检查接收正确性
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.READER_PASSWORD && readbuf[2] == 0x0F)                       //检查接收正确性
             {
                 byte[] pip = new byte[15];
                 Array.Copy(readbuf, 3, pip, 0, 15);
@@ -1456,7 +1456,7 @@ namespace DormeLix
 
             USBSendBuff((byte)COMM.SET_ENCRYPTION, sendbufXX.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x0E && readbuf[2] == 0x02
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.SET_ENCRYPTION && readbuf[2] == 0x02
                    && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
                 MessageBox.Show(this.TryFindResource("Message_SetEncryMode").ToString());
@@ -1468,7 +1468,7 @@ namespace DormeLix
             sendbufXX = StringToByte(password_txtbox.Text, (password_txtbox.Text).Length);
             USBSendBuff((byte)COMM.SET_PASSWORD, sendbufXX.Length, sendbufXX);
             readbuf = USBReadBuff();
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x10 && readbuf[2] == 0x02
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.SET_PASSWORD && readbuf[2] == 0x02
                    && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
                 MessageBox.Show(this.TryFindResource("Message_SetPawssa").ToString());
@@ -1500,7 +1500,7 @@ namespace DormeLix
             byte[] readbuf = USBReadBuff();
             // Despite its name, this handler reads. Reply order is FDX-B, EMID, HDX, where 0 means
             // DEC and 1 means HEX. The length byte is not checked.
-            if ((readbuf[0] == 0x04) && (readbuf[1] == 0x26))                       //检查接收正确性
+            if ((readbuf[0] == 0x04) && (readbuf[1] == (byte)COMM.READBASE))                       //检查接收正确性
             {
                 if (readbuf[3] == 0) fdxb_dec_radio.IsChecked = true; else fdxb_hex_radio.IsChecked = true;
                 if (readbuf[4] == 0) emid_dec_radio.IsChecked = true; else emid_hex_radio.IsChecked = true;
@@ -1525,7 +1525,7 @@ namespace DormeLix
             if (hdx_dec_radio.IsChecked == true) buff[2] = 0; else buff[2] = 1;
             USBSendBuff((byte)COMM.WRITEBASE, buff.Length, buff);
             var readbuf = USBReadBuff();
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x27 && readbuf[2] == 0x02
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.WRITEBASE && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
                 MessageBox.Show(this.TryFindResource("Message_SetOK").ToString());
@@ -1546,7 +1546,7 @@ namespace DormeLix
             Byte[] buff = System.Text.Encoding.ASCII.GetBytes(Brand_txtbox.Text);
             USBSendBuff((byte)COMM.WRITE_BRAND, buff.Length, buff);
             byte[] readbuf = USBReadBuff();
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x1E && readbuf[2] == 0x02
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.WRITE_BRAND && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
 
@@ -1567,7 +1567,7 @@ namespace DormeLix
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READ_BRAND, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
-            if ((readbuf[0] == 0x04) && (readbuf[1] == 0x1F))                       //检查接收正确性
+            if ((readbuf[0] == 0x04) && (readbuf[1] == (byte)COMM.READ_BRAND))                       //检查接收正确性
             {
                 // The data length is taken from reply byte 2, the same as for the model, about and
                 // date replies.
@@ -1591,7 +1591,7 @@ namespace DormeLix
             Byte[] buff = System.Text.Encoding.ASCII.GetBytes(Model_txtbox.Text);
             USBSendBuff((byte)COMM.WRITE_MODEL, buff.Length, buff);
             byte[] readbuf = USBReadBuff();
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x20 && readbuf[2] == 0x02
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.WRITE_MODEL && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
 
@@ -1612,7 +1612,7 @@ namespace DormeLix
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READ_MODEL, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
-            if ((readbuf[0] == 0x04) && (readbuf[1] == 0x21))  //检查接收正确性
+            if ((readbuf[0] == 0x04) && (readbuf[1] == (byte)COMM.READ_MODEL))  //检查接收正确性
             {
                 byte[] buff = new byte[readbuf[2]];
                 Array.Copy(readbuf, 3, buff, 0, buff.Length);
@@ -1634,7 +1634,7 @@ namespace DormeLix
             Byte[] buff = System.Text.Encoding.ASCII.GetBytes(About_txtbox.Text);
             USBSendBuff((byte)COMM.WRITE_ABOUT, buff.Length, buff);
             byte[] readbuf = USBReadBuff();
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x22 && readbuf[2] == 0x02
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.WRITE_ABOUT && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
 
@@ -1655,7 +1655,7 @@ namespace DormeLix
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READ_ABOUT, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
-            if ((readbuf[0] == 0x04) && (readbuf[1] == 0x23))                       //检查接收正确性
+            if ((readbuf[0] == 0x04) && (readbuf[1] == (byte)COMM.READ_ABOUT))                       //检查接收正确性
             {
                 byte[] buff = new byte[readbuf[2]];
                 Array.Copy(readbuf, 3, buff, 0, buff.Length);
@@ -1676,7 +1676,7 @@ namespace DormeLix
             Byte[] buff = System.Text.Encoding.ASCII.GetBytes(DataTimer_txtbox.Text);
             USBSendBuff((byte)COMM.WRITE_DATATIME, buff.Length, buff);
             byte[] readbuf = USBReadBuff();
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x24 && readbuf[2] == 0x02
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.WRITE_DATATIME && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
 
@@ -1697,7 +1697,7 @@ namespace DormeLix
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READ_DATATIME, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
-            if ((readbuf[0] == 0x04) && (readbuf[1] == 0x25))                       //检查接收正确性
+            if ((readbuf[0] == 0x04) && (readbuf[1] == (byte)COMM.READ_DATATIME))                       //检查接收正确性
             {
                 byte[] buff = new byte[readbuf[2]];
                 Array.Copy(readbuf, 3, buff, 0, buff.Length);
@@ -1884,7 +1884,7 @@ namespace DormeLix
             USBSendBuff((byte)COMM.READING_FILE_START, 1, Com_Datax);
             byte[] readbuf = USBReadBuff();
             int file_len = 0;
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x14 && readbuf[2] == 0x04)
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.READING_FILE_START && readbuf[2] == 0x04)
                 file_len = (readbuf[3] << 24) | (readbuf[4] << 16) | (readbuf[5] << 8) | readbuf[6];
             int file_index = (file_len + 57) / 58;
             this.Dispatcher.Invoke(new System.Action(() => { down_Progress_bar.Maximum = file_index; }));
@@ -1896,7 +1896,7 @@ namespace DormeLix
                 USBSendBuff((byte)COMM.READING_FILE, Com_Datax.Length, Com_Datax);
                 readbuf = USBReadBuff();
                 // The length byte says how many of the packet's bytes follow.
-                if (readbuf[0] == 0x04 && readbuf[1] == 0x15)
+                if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.READING_FILE)
                     fs.Write(readbuf, 3, readbuf[2]);
             }
 
@@ -1906,7 +1906,7 @@ namespace DormeLix
             Com_Datax[1] = 0x4b;
             USBSendBuff((byte)COMM.READING_FILE_END, 2, Com_Datax);
             readbuf = USBReadBuff();
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x16 && readbuf[2] == 0x02
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.READING_FILE_END && readbuf[2] == 0x02
                                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
                 MessageBox.Show("传输成功！！");
@@ -1938,7 +1938,7 @@ namespace DormeLix
             ////写入下载文件头，开始下载
             USBSendBuff((byte)COMM.DOWNLOAD_FILE_START, Com_Datas.Length, Com_Datas);
             byte[] readbuf = USBReadBuff();
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x11 && readbuf[2] == 0x02
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.DOWNLOAD_FILE_START && readbuf[2] == 0x02
                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B) //检查接收正确性
             {
             }
@@ -1972,7 +1972,7 @@ namespace DormeLix
 
 
                 readbuf = USBReadBuff();
-                if (readbuf[0] == 0x04 && readbuf[1] == 0x12 && readbuf[2] == 0x02
+                if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.DOWNLOAD_FILE && readbuf[2] == 0x02
                                         && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
                 {
                 }
@@ -1995,7 +1995,7 @@ namespace DormeLix
                 Array.Copy(fbuff, file_index * 58, Com_Datax, 3, dat);
                 USBSendBuff((byte)COMM.DOWNLOAD_FILE, dat + 3, Com_Datax);
                 readbuf = USBReadBuff();
-                if (readbuf[0] == 0x04 && readbuf[1] == 0x12 && readbuf[2] == 0x02
+                if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.DOWNLOAD_FILE && readbuf[2] == 0x02
                                         && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
                 {
                 }
@@ -2011,7 +2011,7 @@ namespace DormeLix
             Com_Datax[1] = 0x4b;
             USBSendBuff((byte)COMM.DOWNLOAD_FILE_END, 2, Com_Datax);
             readbuf = USBReadBuff();
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x13 && readbuf[2] == 0x02
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.DOWNLOAD_FILE_END && readbuf[2] == 0x02
                                     && readbuf[3] == 0x4F && readbuf[4] == 0x4B)
             {
                 MessageBox.Show("传输成功！！");
@@ -2109,7 +2109,7 @@ namespace DormeLix
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.INQUIRE, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x03 && readbuf[2] == 0x02)                           //检查接收正确性
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.INQUIRE && readbuf[2] == 0x02)                           //检查接收正确性
             {
                 // The count comes back big-endian in two bytes. For example, 0x01, 0x2C gives 300.
                 // Any unexpected reply gives 0.
@@ -2132,7 +2132,7 @@ namespace DormeLix
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.INQUIRE_COMPARED, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
-            if (readbuf[0] == 0x04 && readbuf[1] == 0x08 && readbuf[2] == 0x02)                           //检查接收正确性
+            if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.INQUIRE_COMPARED && readbuf[2] == 0x02)                           //检查接收正确性
             {
                 // Same two-byte big-endian count as AnimalInquirynum. An unexpected reply gives 0.
                 return readbuf[3] * 256 + readbuf[4];
