@@ -372,8 +372,7 @@ namespace DormeLix
 
             //提取阅读器设置信息
             string sendbuf = "Reader setting";
-            Byte[] sendbufXX = new byte[sendbuf.Length];
-            sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
+            Byte[] sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READER_SETTING_INFO, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
             // A settings reply is 11 bytes long, matching the 11-byte buffer that
@@ -622,8 +621,7 @@ namespace DormeLix
             if (ret == MessageBoxResult.Yes)
             {
                 string sendbuf = "Delete";
-                Byte[] sendbufXX = new byte[sendbuf.Length];                                          //GBK编码中汉字占2个字节，数字和字母占1个字节，而UTF-8编码中一个汉字占3个字节
-                sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
+                Byte[] sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);                                          //GBK编码中汉字占2个字节，数字和字母占1个字节，而UTF-8编码中一个汉字占3个字节
                 USBSendBuff((byte)COMM.DELETE_DATA, sendbuf.Length, sendbufXX);
                 byte[] readbuf = USBReadBuff();
                 if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.DELETE_DATA && readbuf[2] == 0x02
@@ -771,10 +769,9 @@ namespace DormeLix
             byte[] sendbuff = new byte[40];
             for (int i = 0; i < DownloadComplaredLen; i++)
             {
-                AnimalID animalidcard = new AnimalID();
                 // Items are taken by position, so the grid order decides the record index sent.
                 // The buffer is cleared, so a field left empty sends zeros.
-                animalidcard = DownloadComplaredList[i];
+                AnimalID animalidcard = DownloadComplaredList[i];
                 Array.Clear(sendbuff, 0, sendbuff.Length);
                 sendbuff[0] = (byte)((i >> 8) & 0xff);
                 sendbuff[1] = (byte)(i & 0xff);
@@ -839,8 +836,7 @@ namespace DormeLix
             if (ret == MessageBoxResult.Yes)
             {
                 string sendbuf = "Delete compared";
-                Byte[] sendbufXX = new byte[sendbuf.Length];                                          //GBK编码中汉字占2个字节，数字和字母占1个字节，而UTF-8编码中一个汉字占3个字节
-                sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
+                Byte[] sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);                                          //GBK编码中汉字占2个字节，数字和字母占1个字节，而UTF-8编码中一个汉字占3个字节
                 USBSendBuff((byte)COMM.DELETE_COMPARED, sendbuf.Length, sendbufXX);
                 byte[] readbuf = USBReadBuff();
                 if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.DELETE_COMPARED && readbuf[2] == 0x02
@@ -870,8 +866,7 @@ namespace DormeLix
             try
             {
                 int index = lv_display_DataGrid.SelectedIndex;
-                AnimalID animalcard = new AnimalID();
-                animalcard = (AnimalID)lv_display_DataGrid.Items[index];
+                AnimalID animalcard = (AnimalID)lv_display_DataGrid.Items[index];
               
                 //显示卡信息
                 string titl_index = this.TryFindResource("titl_index") as string;
@@ -1193,8 +1188,7 @@ namespace DormeLix
             if (!device_connet_flag)
                 return;
             string sendbuf = "Reader setting";
-            Byte[] sendbufXX = new byte[sendbuf.Length];
-            sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
+            Byte[] sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READER_SETTING_INFO, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.READER_SETTING_INFO && readbuf[2] == 0x0B)                           //检查接收正确性
@@ -1227,8 +1221,7 @@ namespace DormeLix
             if (!device_connet_flag)
                 return;
             string sendbuf = "Set factory";
-            Byte[] sendbufXX = new byte[sendbuf.Length];
-            sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
+            Byte[] sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.SET_FACTORY, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.SET_FACTORY && readbuf[2] == 0x02
@@ -1252,7 +1245,7 @@ namespace DormeLix
             TimeSpan ts = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0);
             // The clock is sent as whole seconds since 1970-01-01 UTC, big-endian in four bytes.
             double v = ts.TotalSeconds;
-            int v2 = (int)v / 1;
+            int v2 = (int)v;
             byte[] tempB = new byte[4];
             // Example: 0x5F5E1000 is sent as 0x5F, 0x5E, 0x10, 0x00.
             tempB[0] = Convert.ToByte((v2 >> 24) & 0xFF);
@@ -1279,8 +1272,7 @@ namespace DormeLix
             if (!device_connet_flag)
                 return;
             string sendbuf = "Reader Bluetooth MAC";
-            Byte[] sendbufXX = new byte[sendbuf.Length];
-            sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
+            Byte[] sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READING_BLUETOORHMAC, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
             // The MAC comes back as 12 ASCII characters.
@@ -1303,8 +1295,7 @@ namespace DormeLix
             if (!device_connet_flag)
                 return;
             string sendbuf = "Reader Bluetooth Name";
-            Byte[] sendbufXX = new byte[sendbuf.Length];
-            sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
+            Byte[] sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READING_BLUETOOTHNAME, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.READING_BLUETOOTHNAME)                                         //检查接收正确性
@@ -1331,8 +1322,7 @@ namespace DormeLix
             string sendbuf = bluetooth_name_txtbox.Text;
             // An empty name is never sent.
             if (sendbuf.Equals("")) return;
-            Byte[] sendbufXX = new byte[sendbuf.Length];
-            sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
+            Byte[] sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.SETTING_BLUETOOTHNAME, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.SETTING_BLUETOOTHNAME && readbuf[2] == 0x02
@@ -1352,8 +1342,7 @@ namespace DormeLix
             if (!device_connet_flag)
                 return;
             string sendbuf = "Reader sn";
-            Byte[] sendbufXX = new byte[sendbuf.Length];
-            sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
+            Byte[] sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READING_SN, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
             // At least 19 bytes are required, because exactly 19 are copied.
@@ -1401,8 +1390,7 @@ namespace DormeLix
 
             //1读取编码方式
             string sendbuf = "Reading encryption";
-            Byte[] sendbufXX = new byte[sendbuf.Length];
-            sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
+            Byte[] sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READER_ENCRYPTION, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
             // The encoding mode reply carries one byte: 0 = Off, 1 = 411, 2 = 500, 3 = 600. If the
@@ -1418,7 +1406,6 @@ namespace DormeLix
 
             //2读取判定密码
             sendbuf = "Reading password";
-            sendbufXX = new byte[sendbuf.Length];
             sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READER_PASSWORD, sendbuf.Length, sendbufXX);
             readbuf = USBReadBuff();
@@ -1463,8 +1450,6 @@ namespace DormeLix
             }
 
             //2发送密码
-            sendbufXX = null;
-            sendbufXX = new byte[password_txtbox.Text.Length];
             sendbufXX = StringToByte(password_txtbox.Text, (password_txtbox.Text).Length);
             USBSendBuff((byte)COMM.SET_PASSWORD, sendbufXX.Length, sendbufXX);
             readbuf = USBReadBuff();
@@ -1494,8 +1479,7 @@ namespace DormeLix
 
             //读取状态
             string sendbuf = "Read Card base";
-            Byte[] sendbufXX = new byte[sendbuf.Length];
-            sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
+            Byte[] sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READBASE, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
             // Despite its name, this handler reads. Reply order is FDX-B, EMID, HDX, where 0 means
@@ -1563,8 +1547,7 @@ namespace DormeLix
             if (!device_connet_flag)
                 return;
             string sendbuf = "Read Brand";
-            Byte[] sendbufXX = new byte[sendbuf.Length];
-            sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
+            Byte[] sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READ_BRAND, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
             if ((readbuf[0] == 0x04) && (readbuf[1] == (byte)COMM.READ_BRAND))                       //检查接收正确性
@@ -1608,8 +1591,7 @@ namespace DormeLix
             if (!device_connet_flag)
                 return;
             string sendbuf = "Read Model";
-            Byte[] sendbufXX = new byte[sendbuf.Length];
-            sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
+            Byte[] sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READ_MODEL, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
             if ((readbuf[0] == 0x04) && (readbuf[1] == (byte)COMM.READ_MODEL))  //检查接收正确性
@@ -1651,8 +1633,7 @@ namespace DormeLix
             if (!device_connet_flag)
                 return;
             string sendbuf = "Read About";
-            Byte[] sendbufXX = new byte[sendbuf.Length];
-            sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
+            Byte[] sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READ_ABOUT, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
             if ((readbuf[0] == 0x04) && (readbuf[1] == (byte)COMM.READ_ABOUT))                       //检查接收正确性
@@ -1693,8 +1674,7 @@ namespace DormeLix
             if (!device_connet_flag)
                 return;
             string sendbuf = "Read Data Time";
-            Byte[] sendbufXX = new byte[sendbuf.Length];
-            sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
+            Byte[] sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.READ_DATATIME, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
             if ((readbuf[0] == 0x04) && (readbuf[1] == (byte)COMM.READ_DATATIME))                       //检查接收正确性
@@ -1718,7 +1698,6 @@ namespace DormeLix
             if (filepath == null)
                 return;
             animal_path_txtbox.Text = filepath;
-            fs = null;
             // fs and file_type hand the file to the worker thread, which keeps its own copies, so
             // a second upload started before the first finishes does not replace them.
             fs = new FileStream(animal_path_txtbox.Text, System.IO.FileMode.Open);
@@ -1757,7 +1736,6 @@ namespace DormeLix
             if (filepath == null)
                 return;
             commpared_path_txtbox.Text = filepath;
-            fs = null;
             fs = new FileStream(commpared_path_txtbox.Text, System.IO.FileMode.Open);
             file_type = 0x03;
             Thread theThread = new Thread(down_source_file_threader);
@@ -1794,7 +1772,6 @@ namespace DormeLix
             if (filepath == null)
                 return;
             image_path_txtbox.Text = filepath;
-            fs = null;
             fs = new FileStream(image_path_txtbox.Text, System.IO.FileMode.Open);
             file_type = 0x00;
             Thread theThread = new Thread(down_source_file_threader);
@@ -1828,7 +1805,6 @@ namespace DormeLix
             if (filepath == null)
                 return;
             source_path_txtbox.Text = filepath;
-            fs = null;
             fs = new FileStream(source_path_txtbox.Text, System.IO.FileMode.Open);
             file_type = 0x01;
             Thread theThread = new Thread(down_source_file_threader);
@@ -1957,8 +1933,7 @@ namespace DormeLix
             for (int i = 0; i < file_index; i++)
             {
                 ////////动态进度条显示方法
-                System.Action act = null;
-                act = new System.Action(() =>
+                System.Action act = new System.Action(() =>
                 {
                    down_Progress_bar.Value = i;
                 });
@@ -2078,7 +2053,7 @@ namespace DormeLix
         /// <returns>返回数组</returns>
         byte[] StringToByte(string str, int len)
         {
-            byte[] data = new byte[len];
+            byte[] data;
             // Substring(0, len) throws if len exceeds the string length. The caller passes the
             // full length.
             str = str.Substring(0, len);
@@ -2105,8 +2080,7 @@ namespace DormeLix
         {
             int num;
             string sendbuf = "Inquiry";
-            Byte[] sendbufXX = new byte[sendbuf.Length];
-            sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
+            Byte[] sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.INQUIRE, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.INQUIRE && readbuf[2] == 0x02)                           //检查接收正确性
@@ -2128,8 +2102,7 @@ namespace DormeLix
         int AnimalInquiyComparednum()
         {
             string sendbuf = "Inquiry compared";
-            Byte[] sendbufXX = new byte[sendbuf.Length];
-            sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
+            Byte[] sendbufXX = System.Text.Encoding.ASCII.GetBytes(sendbuf);
             USBSendBuff((byte)COMM.INQUIRE_COMPARED, sendbuf.Length, sendbufXX);
             byte[] readbuf = USBReadBuff();
             if (readbuf[0] == 0x04 && readbuf[1] == (byte)COMM.INQUIRE_COMPARED && readbuf[2] == 0x02)                           //检查接收正确性
